@@ -48,9 +48,15 @@ namespace MakePDF
 
         private void Button_MakePDF(object sender, RoutedEventArgs e)
         {
+            if (!Directory.Exists(path1.Text))
+            {
+                System.Windows.MessageBox.Show("请选择图片目录");
+                return;
+            }
             string[] imgPaths= Directory.GetDirectories(path1.Text);
             double makeSum = 0;
             string savePath = path2.Text;
+            List<string> failed = new List<string>();
             Thread t = new Thread(new ThreadStart(() => 
             {
                 Thread t1 = new Thread(new ThreadStart(()=>
@@ -71,11 +77,12 @@ namespace MakePDF
                     }
                     string saveFileName = item.Substring(item.LastIndexOf("\\") + 1);
                     Console.WriteLine(saveFileName);
-                    PDF生成(savePath + saveFileName + ".pdf", filePaths);
+                    if (!PDF生成(savePath + saveFileName + ".pdf", filePaths))
+                        failed.Add(saveFileName);
                     makeSum += 1;
                 }
                 t1.Abort();
-                System.Windows.MessageBox.Show("合成完毕");
+                System.Windows.MessageBox.Show(failed.Count == 0 ? "合成完毕" : "以下目录合成失败：" + string.Join("、", failed));
                 PrbSetValue(0);
             }));
             t.Start();
