@@ -111,13 +111,13 @@ namespace MakePDF
                     for (int i = 0; i < 图片路径.Count; i++)
                     {
                         string imgPath = 图片路径[i];
-                        using (var fs等号 = new FileStream(imgPath, FileMode.Open))
+                        using (var fs图片 = new FileStream(imgPath, FileMode.Open))
                         {
-                            iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(fs等号);
+                            iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(fs图片);
                             img.ScaleAbsolute(画布大小[0], 画布大小[1]);
                             文档.NewPage();
                             文档.Add(img);
-                            fs等号.Close();
+                            fs图片.Close();
                         }
                     }
                     文档.Dispose();
