@@ -88,7 +88,7 @@ namespace MakePDF
             t.Start();
         }
 
-        public static bool PDF生成(string 输出目录, List<string> 图片路径)
+        public static bool PDF生成(string 输出路径, List<string> 图片路径)
         {
             try
             {
@@ -104,7 +104,7 @@ namespace MakePDF
                     画布大小[1] = (float)(高 * 25.4 / 垂直分辨率 * 2.83462677);
                 }
                 Document 文档 = new Document(new iTextSharp.text.Rectangle(0, 0, 画布大小[0], 画布大小[1]), 0, 0, 0, 0);
-                using (var fsPDFSavePath = new FileStream(输出目录, FileMode.Create))
+                using (var fsPDFSavePath = new FileStream(输出路径, FileMode.Create))
                 {
                     PdfWriter writer = PdfWriter.GetInstance(文档, fsPDFSavePath);
                     文档.Open();
